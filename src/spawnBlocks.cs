@@ -174,13 +174,13 @@ public class spawnBlocks : MonoBehaviour
 	private void LoadNewUser()
 	{
 		// A new player is seeded with the saved count plus any coins already in the store. The
-		// store is then given the new total, so the store balance becomes old + total.
+		// store is given the new profile's coins first, so both end at old + the new count.
 		player.CreateNewPlayerPrefs(user.text);
 		int coinBalance = StoreInventory.GetItemBalance(GameAssets.COIN_CURRENCY.ItemId);
 		if (coinBalance > 0)
 		{
-			player.CoinCount += coinBalance;
 			StoreInventory.GiveItem(GameAssets.COIN_CURRENCY.ItemId, player.CoinCount);
+			player.CoinCount += coinBalance;
 		}
 		else
 		{
@@ -193,11 +193,12 @@ public class spawnBlocks : MonoBehaviour
 	{
 		// 16 levels per menu page. For example, level 17 gives page 1. The page also picks the
 		// skybox and the depth/colour count.
-		panelIndex = (player.CurrentLevel - 1) / 16;
+		panelIndex = Math.Min((player.CurrentLevel - 1) / 16, 6);
 		if (panelIndex > 0)
 		{
 			backButton.enabled = true;
 		}
+		clipIndex = player.BGClip;
 		bgAudio.enabled = player.BGEnabled;
 		clipPlayer.enabled = player.SoundEnabled;
 		if (bgAudio.enabled)
@@ -243,10 +244,8 @@ public class spawnBlocks : MonoBehaviour
 			else
 			{
 				player.LivesCount += addLives;//add the available lives to the current count
-				// Only the minutes and seconds parts of the gap are used for the remaining timer.
-				// Hours are ignored here.
-				int min = time.Minutes > 30 ? time.Minutes - 30 : time.Minutes;//gets amount of time from game over to now. determines what time timer should be at
-				timeTillDone = player.TimeTillDone - ((min * 60) + time.Seconds);
+				// The timer keeps what is left of the current 30-minute period.
+				timeTillDone = 1800 - (seconds % 1800);
 			}
 		}
 		currentLevel = player.CurrentLevel;
@@ -266,6 +265,7 @@ public class spawnBlocks : MonoBehaviour
 		countY = 0;
 		newGameLoaded = true;
 		panelClosed = true;
+		gameWon = false;
 		blocks = new List<GameObject>();
 		neighbors = new List<int>();
 		loadBlocks(depth, height, width);
@@ -847,21 +847,21 @@ public class spawnBlocks : MonoBehaviour
 				optionsText[(int)PurchaseOptions.One].text = "column buster x 3 = 9 coins";
 				optionsText[(int)PurchaseOptions.Two].text = "column buster x 6 = 18 coins";
 				optionsText[(int)PurchaseOptions.Three].text = "column buster x 9 = 27 coins";
-				optionsText[(int)PurchaseOptions.Four].text = "column buster x 12 = 32 coins";
+				optionsText[(int)PurchaseOptions.Four].text = "column buster x 12 = 36 coins";
 				optionsText[(int)PurchaseOptions.Five].text = "column buster x 15 = 45 coins";
 				break;
 			case 3:
 				optionsText[(int)PurchaseOptions.One].text = "row buster x 3 = 9 coins";
 				optionsText[(int)PurchaseOptions.Two].text = "row buster x 6 = 18 coins";
 				optionsText[(int)PurchaseOptions.Three].text = "row buster x 9 = 27 coins";
-				optionsText[(int)PurchaseOptions.Four].text = "row buster x 12 = 32 coins";
+				optionsText[(int)PurchaseOptions.Four].text = "row buster x 12 = 36 coins";
 				optionsText[(int)PurchaseOptions.Five].text = "row buster x 15 = 45 coins";
 				break;
 			case 4:
 				optionsText[(int)PurchaseOptions.One].text = "group buster x 3 = 9 coins";
 				optionsText[(int)PurchaseOptions.Two].text = "group buster x 6 = 18 coins";
 				optionsText[(int)PurchaseOptions.Three].text = "group buster x 9 = 27 coins";
-				optionsText[(int)PurchaseOptions.Four].text = "group buster x 12 = 32 coins";
+				optionsText[(int)PurchaseOptions.Four].text = "group buster x 12 = 36 coins";
 				optionsText[(int)PurchaseOptions.Five].text = "group buster x 15 = 45 coins";
 				break;
 			case 5:
@@ -986,6 +986,7 @@ public class spawnBlocks : MonoBehaviour
 				if (cost > coinsAvailable)
 				{
 					OpenPurchasePanel(11);
+					return;
 				}
 				else
 				{
@@ -1193,10 +1194,10 @@ public class spawnBlocks : MonoBehaviour
 		if (increasing)//if true add 1 to value
 		{
 			panelIndex++;
-			// The page is clamped to 7, but the forward button is hidden from page 6 onward.
-			if (panelIndex > 7)//check against max of 7
+			// The page is clamped to 6, the last page, where the forward button is hidden.
+			if (panelIndex > 6)//check against max of 6
 			{
-				panelIndex = 7;
+				panelIndex = 6;
 			}
 		}
 		else
@@ -1406,31 +1407,24 @@ public class spawnBlocks : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The clamp runs before the step, so a count of exactly 5 still goes to 6 and 0 goes to -1.
-	/// The bounds only pull back values already past them.
+	/// The step runs before the clamp, so lives stay within 0 to 5.
 	/// </summary>
 	private void UpdateLivesAvailable(bool increase)
 	{
 		if (increase)
 		{
+			player.LivesCount++;
 			if (player.LivesCount > 5)
 			{
 				player.LivesCount = 5;
 			}
-			else
-			{
-				player.LivesCount++;
-			}
 		}
 		else
 		{
+			player.LivesCount--;
 			if (player.LivesCount < 0)
 			{
 				player.LivesCount = 0;
-			}
-			else
-			{
-				player.LivesCount--;
 			}
 		}
 		UpdateLives();
@@ -1519,8 +1513,8 @@ public class spawnBlocks : MonoBehaviour
 		restartStars[(int)StarType.Two].enabled = false;
 		restartStars[(int)StarType.Three].enabled = false;
 		lblGameOver.enabled = true;
-		// Moves the menu to the page of the new current level.
-		panelIndex = (currentLevel - 1) / 16;
+		// Moves the menu to the page of the new current level; page 6 is the last.
+		panelIndex = Math.Min((currentLevel - 1) / 16, 6);
 		ChangeLevelButtons();
 		StartCoroutine(OpenRestartPanel(won));
 	}
@@ -1530,8 +1524,7 @@ public class spawnBlocks : MonoBehaviour
 		// The group size is squared, which rewards large groups. For example, in a 4x4x4 grid (64
 		// cells), 10 blocks give 100/100*64 = 64 points.
 		score += (Convert.ToInt32((Convert.ToSingle(neighbors.Count) * Convert.ToSingle(neighbors.Count)) / 100 * Convert.ToSingle((height * width * depth))));
-		// gameWon stays true from the last win until the next loss, so later clears in a new game
-		// also get the bonus until GameOver(false) resets it.
+		// gameWon is set by a win and cleared when a new game loads, so only the win gets the bonus.
 		if (gameWon)
 		{
 			score += height * width * depth;
@@ -2245,7 +2238,7 @@ public class spawnBlocks : MonoBehaviour
 	private void ColumnBuster(int index)
 	{
 		int depthLevel = index / (width * height);
-		int findIndex = (index % width) + (depthLevel * width);
+		int findIndex = (index % width) + (depthLevel * width * height);
 		for (int i = 0; i < height; i++)
 		{
 			if (!neighbors.Contains(findIndex))
@@ -2308,7 +2301,8 @@ public class spawnBlocks : MonoBehaviour
 
 	/// <summary>
 	/// A group of groups around the tapped cell. Border cells can produce indices that wrap into
-	/// other rows. Those only delete whatever blocks currently hold such names.
+	/// other rows. Those only delete whatever blocks currently hold such names; indices below 0
+	/// are dropped.
 	/// </summary>
 	private void BigGroupBuster(int index)
 	{
@@ -2318,6 +2312,7 @@ public class spawnBlocks : MonoBehaviour
 		GroupBuster(index - width);
 		GroupBuster(index + width);
 		GroupBuster(index + width * height);
+		neighbors.RemoveAll(i => i < 0);
 	}
 
 	/// <summary>
@@ -2325,7 +2320,7 @@ public class spawnBlocks : MonoBehaviour
 	/// </summary>
 	private void LayerBuster(int index)
 	{
-		int yvalue = index / width;
+		int yvalue = (index / width) % height;
 		int findIndex = yvalue * width;
 		for (int i = 0; i < depth; i++)
 		{
@@ -2340,8 +2335,7 @@ public class spawnBlocks : MonoBehaviour
 	/// </summary>
 	private void SliceBuster(int index)
 	{
-		int depthLevel = index / (width * height);
-		int findIndex = (index % width) + (depthLevel * width);
+		int findIndex = index % width;
 		for (int i = 0; i < depth; i++)
 		{
 			int temp = findIndex;
@@ -2358,12 +2352,11 @@ public class spawnBlocks : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Indexes blocks by list position, using the tapped grid index. After blocks are removed,
-	/// these two can differ.
+	/// Takes the colour of the block that carries the tapped grid index.
 	/// </summary>
 	private void ColorBuster(int index)
 	{
-		string tag = blocks[index].gameObject.tag;
+		string tag = blocks[FindIndex(index)].gameObject.tag;
 		for (int i = 0; i < blocks.Count; i++)
 		{
 			if (tag == blocks[i].gameObject.tag)
@@ -2374,8 +2367,7 @@ public class spawnBlocks : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Re-rolls every block's colour, using only as many colours as still remain. The new colours
-	/// are always the first N in names, not necessarily the ones that were left.
+	/// Re-rolls every block's colour among the colours that still remain.
 	/// </summary>
 	private void ShuffleBlocks()
 	{
@@ -2391,8 +2383,8 @@ public class spawnBlocks : MonoBehaviour
 		{
 			int value = UnityEngine.Random.Range(0, 1367);
 			int color = value % newTags.Count;
-			blocks[i].gameObject.tag = names[color];
-			blocks[i].gameObject.renderer.material = mats[color];
+			blocks[i].gameObject.tag = newTags[color];
+			blocks[i].gameObject.renderer.material = mats[Array.IndexOf(names, newTags[color])];
 		}
 	}
 	#endregion
