@@ -135,8 +135,11 @@ public static class Program
 			{
 				Console.WriteLine("game over text: " + game.lblGameOver.text + (game.highScoreText.enabled ? " | " + Flat(game.highScoreText.text) : string.Empty));
 			}
-			IEnumerable<string> powers = game.gameButtons.Select((b, i) => b.gameObject.activeSelf ? (i + 1) + ":" + game.specialIndexFields[i].text + (b.image.sprite == game.plusButton ? "+" : string.Empty) : null);
-			Console.WriteLine("power-ups: " + string.Join(" ", powers.Where(p => p != null)));
+			string[] powers = game.gameButtons.Select((b, i) => b.gameObject.activeSelf ? (i + 1) + ":" + game.specialIndexFields[i].text + (b.image.sprite == game.plusButton ? "+" : string.Empty) : null).Where(p => p != null).ToArray();
+			if (powers.Length > 0)
+			{
+				Console.WriteLine("power-ups: " + string.Join(" ", powers));
+			}
 		}
 		if (shown(PanelType.Options))
 		{
