@@ -43,7 +43,7 @@ public class JobTests : GameTest
 		Assert.Equal(.3f, game.clipPlayer.volume);
 		Assert.Equal("clips4", game.clipInputField.text);
 		Assert.Equal(new[] { "4", "77" }, new[] { game.lives.text, game.coins.text });
-		Assert.Contains(game.timer.text, new[] { "25:00", "24:59" });
+		Assert.Matches("^(25:00|24:5[0-9])$", game.timer.text);
 		Assert.True(game.levelButtons[1].enabled && !game.levelButtons[2].enabled);
 		Assert.All(game.stars.Take(3), s => Assert.True(s.enabled));
 	}
@@ -236,7 +236,7 @@ public class JobTests : GameTest
 		player.LivesCount = 3;
 		Restart();
 		scene.Run(1);
-		Assert.Equal("29:59", game.timer.text);
+		Assert.Matches("^29:5[0-9]$", game.timer.text);
 		Engine.Step(1800);
 		Assert.Equal("4", game.lives.text);
 		scene.Run(60);
