@@ -1977,12 +1977,11 @@ public class spawnBlocks : MonoBehaviour
 
 	/// <summary>
 	/// When a whole depth layer has no blocks in its bottom row, every block at or beyond that
-	/// layer is renumbered one layer lower. It runs from back to front so that layer 0 is never
-	/// removed this way.
+	/// layer is renumbered one layer lower. It runs from back to front, down to layer 0.
 	/// </summary>
 	private void RenameDepths()
 	{
-		for (int i = depth - 1; i > 0; i--)
+		for (int i = depth - 1; i >= 0; i--)
 		{
 			int count = 0;
 			for (int j = 0; j < (width); j++)
@@ -2300,19 +2299,29 @@ public class spawnBlocks : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A group of groups around the tapped cell. Border cells can produce indices that wrap into
-	/// other rows. Those only delete whatever blocks currently hold such names; indices below 0
-	/// are dropped.
+	/// A group of groups around the tapped cell. Side neighbours that the grid doesn't have are
+	/// skipped, as GroupBuster skips them.
 	/// </summary>
 	private void BigGroupBuster(int index)
 	{
 		GroupBuster(index);
-		GroupBuster(index - 1);
-		GroupBuster(index + 1);
-		GroupBuster(index - width);
-		GroupBuster(index + width);
+		if (!MissingLeftNeighbor(index))
+		{
+			GroupBuster(index - 1);
+		}
+		if (!MissingRightNeighbor(index))
+		{
+			GroupBuster(index + 1);
+		}
+		if (!MissingBottomNeighbor(index))
+		{
+			GroupBuster(index - width);
+		}
+		if (!MissingTopNeighbor(index))
+		{
+			GroupBuster(index + width);
+		}
 		GroupBuster(index + width * height);
-		neighbors.RemoveAll(i => i < 0);
 	}
 
 	/// <summary>

@@ -45,6 +45,17 @@ public class RuleTests : GameTest
 	}
 
 	[Fact]
+	public void AnEmptiedFrontLayerBringsTheLayersBehindItForward()
+	{
+		FirstStart();
+		Load(1);
+		Paint(i => i < 16 ? 0 : Checker(i));
+		Tap(0);
+		Assert.Equal(Enumerable.Range(0, 32), Names().OrderBy(n => n));
+		Assert.Equal(0, scene.Cubes.Min(c => c.transform.position.z));
+	}
+
+	[Fact]
 	public void StarsLightAtTheScoreBarThresholds()
 	{
 		FirstStart();
@@ -53,7 +64,7 @@ public class RuleTests : GameTest
 		Tap(0);
 		Assert.Equal("score: 555", game.lblScore.text);
 		Assert.False(game.star1.enabled);
-		Tap(16);
+		Tap(2);
 		Assert.True(game.star1.enabled && !game.star2.enabled);
 	}
 
@@ -78,13 +89,13 @@ public class RuleTests : GameTest
 	}
 
 	[Fact]
-	public void BigGroupOnTheBottomRowKeepsTheNamesValid()
+	public void BigGroupOnTheBottomRowSkipsTheRowBelowIt()
 	{
 		FirstStart();
 		Load(1);
 		Paint(Checker);
 		game.SetSpecialIndex((int)Specials.BigG);
-		Assert.Equal(new[] { 0, 1, 2, 3, 4, 5, 6, 9, 13, 16, 17, 18, 21, 33 }, Cleared(() => Tap(1)));
+		Assert.Equal(new[] { 0, 1, 2, 3, 4, 5, 6, 9, 16, 17, 18, 21, 33 }, Cleared(() => Tap(1)));
 		Assert.True(Names().All(n => n >= 0));
 		Assert.Equal(Names().Count(), Names().Distinct().Count());
 	}
