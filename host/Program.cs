@@ -172,6 +172,11 @@ public static class Program
 				Console.WriteLine("  {0} {1}{2}", colour.Key, colour.Count(), cubes.Length > 200 ? string.Empty : ": " + string.Join(" ", colour.Select(c => int.Parse(c.name)).OrderBy(n => n)));
 			}
 		}
+		IEnumerable<string> effects = Engine.Objects.Where(g => g.GetComponent<HitEmitterScript>() != null).GroupBy(g => g.name).OrderBy(g => g.Key).Select(g => g.Key + " x" + g.Count());
+		if (effects.Any())
+		{
+			Console.WriteLine("effects: " + string.Join(", ", effects));
+		}
 		Console.WriteLine("camera: {0} fov {1:0.#} | status: {2}", Camera.main.transform.position, Camera.main.fieldOfView, Flat(spawnBlocks.errorMsg));
 		List<string> played = game.bgAudio.played.Concat(game.clipPlayer.played).ToList();
 		if (played.Count > 0)
