@@ -172,8 +172,8 @@ public static class Program
 				Console.WriteLine("  {0} {1}{2}", colour.Key, colour.Count(), cubes.Length > 200 ? string.Empty : ": " + string.Join(" ", colour.Select(c => int.Parse(c.name)).OrderBy(n => n)));
 			}
 		}
-		IEnumerable<string> effects = Engine.Objects.Where(g => g.GetComponent<HitEmitterScript>() != null).GroupBy(g => g.name).OrderBy(g => g.Key).Select(g => g.Key + " x" + g.Count());
-		if (effects.Any())
+		List<string> effects = Engine.Objects.Where(g => g.GetComponent<HitEmitterScript>() != null).GroupBy(g => g.name).OrderBy(g => g.Key).Select(g => g.Key + " x" + g.Count()).ToList();
+		if (effects.Count > 0)
 		{
 			Console.WriteLine("effects: " + string.Join(", ", effects));
 		}
