@@ -1476,6 +1476,8 @@ public class spawnBlocks : MonoBehaviour
 		{
 			gameWon = true;
 			lblGameOver.text = "you won!";
+			// The last group was scored in CleanUP, so only the win bonus is added here.
+			neighbors.Clear();
 			lblScore.text = "score: " + SetScore();
 			UpdateSlider();
 			CreateFireworks();
@@ -2018,7 +2020,7 @@ public class spawnBlocks : MonoBehaviour
 			string name = blocks[i].gameObject.name;
 			int index = Convert.ToInt32(name);
 			Vector3 vector = SetCorridinates(index, false);
-			StartCoroutine(WaitToPositionBlocks(stopTime, i, vector));
+			StartCoroutine(WaitToPositionBlocks(stopTime, blocks[i], vector));
 		}
 	}
 
@@ -2040,14 +2042,14 @@ public class spawnBlocks : MonoBehaviour
 		return point;
 	}
 
-	IEnumerator WaitToPositionBlocks(float seconds, int index, Vector3 vector)
+	IEnumerator WaitToPositionBlocks(float seconds, GameObject block, Vector3 vector)
 	{
 		yield return new WaitForSeconds(seconds);
-		// The list may shrink before the coroutine runs, so the index is bounds-checked. It is a
-		// list position captured now and can point at a different block later.
-		if (blocks.Count > index)
+		// The block is captured now, so a later tap that shrinks the list moves no other block. A
+		// block that tap destroyed is skipped.
+		if (block != null)
 		{
-			blocks[index].gameObject.transform.position = vector;
+			block.transform.position = vector;
 		}
 	}
 

@@ -88,7 +88,7 @@ public class JobTests : GameTest
 		Assert.Equal("you won!", game.lblGameOver.text);
 		Assert.Equal(8, Engine.Objects.Count(o => o.name == "fireWorks(Clone)"));
 		player.index = 0;
-		Assert.Equal(3, player.Level);
+		Assert.Equal(2, player.Level);
 		Assert.True(player.HighScore > 0);
 		Assert.Equal(2, player.LastLevel);
 		scene.Run(2.5f);
@@ -96,7 +96,7 @@ public class JobTests : GameTest
 		scene.Run(3);
 		Assert.True(Shown(PanelType.Options));
 		Assert.StartsWith("you won!", game.lblRestartText.text);
-		Assert.All(game.restartStars, s => Assert.True(s.enabled));
+		Assert.Equal(new[] { true, true, false }, game.restartStars.Select(s => s.enabled));
 		game.RestartNewGameOrQuit(true);
 		Assert.Equal("level 2", game.lblLevel.text);
 		Assert.Equal(75, scene.Cubes.Length);
