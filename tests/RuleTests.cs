@@ -212,10 +212,7 @@ public class RuleTests : GameTest
 	{
 		Load(slot);
 		game.CloseInfoPanel();
-		foreach (GameObject cube in scene.Cubes)
-		{
-			cube.tag = Colours[0];
-		}
+		Paint(i => 0);
 		Tap(0);
 		scene.Run(5);
 	}
