@@ -227,7 +227,7 @@ public class spawnBlocks : MonoBehaviour
 		// Seconds owed = elapsed wall time plus the part of the 30-minute cycle already used
 		// before quitting. For example, with 10 minutes away and 600 s left on quit, that is 600 +
 		// 1200 = 1800 s, which is one life.
-		int seconds = ((int)time.Hours * 3600) + ((int)time.Minutes * 60) + (int)time.Seconds + (1800 - (Convert.ToInt32(player.TimeTillDone)));//retrieves the total seconds and adds the amount till timer turned on. fractions of second are disregarded
+		int seconds = (time.Hours * 3600) + (time.Minutes * 60) + time.Seconds + (1800 - (Convert.ToInt32(player.TimeTillDone)));//retrieves the total seconds and adds the amount till timer turned on. fractions of second are disregarded
 		// A gap of one day or more is capped at 10800 s, which is 6 periods and enough to refill
 		// from any count below 5.
 		if (time.Days > 0)//if longer than a day then 3 hours worth of lives given no matter how many days have passed
@@ -279,7 +279,7 @@ public class spawnBlocks : MonoBehaviour
 		LoadSkybox();
 		// The target is the centre of the block grid, offset slightly on x and z. The camera
 		// orbits and looks at this point.
-		Vector3 point = new Vector3((Convert.ToSingle(width) * size) / 2 - .275f, (Convert.ToSingle(height) * size) / 2, (Convert.ToSingle(depth) * size) / 2 - .275f);
+		Vector3 point = new Vector3((width * size) / 2 - .275f, (height * size) / 2, (depth * size) / 2 - .275f);
 		target.position = point;
 		transform.LookAt(target);
 		DoUpdatesToControls();
@@ -554,7 +554,7 @@ public class spawnBlocks : MonoBehaviour
 
 	private void UpdateInputFields()
 	{
-		clipInputField.text = clips[clipIndex].name.ToString();
+		clipInputField.text = clips[clipIndex].name;
 	}
 
 	private void ChangeLevelButtons()
@@ -1218,7 +1218,7 @@ public class spawnBlocks : MonoBehaviour
 		{
 			clipIndex = 0;
 		}
-		clipInputField.text = clips[clipIndex].name.ToString();
+		clipInputField.text = clips[clipIndex].name;
 		player.BGClip = clipIndex;
 		bgAudio.enabled = true;
 		bgAudio.clip = clips[clipIndex];
@@ -1260,7 +1260,7 @@ public class spawnBlocks : MonoBehaviour
 		// Progress is score against size*colors*15. Stars appear at above 27%, 45% and 90%. For
 		// example, 4x4x4 with 3 colours gives a denominator of 2880, so the first star needs more
 		// than 777.6.
-		sliders[(int)Levels.ScoreBar].value = ((Convert.ToSingle(score)) / (Convert.ToSingle((height * width * depth) * numberOfColors * 15)));
+		sliders[(int)Levels.ScoreBar].value = (float)score / (height * width * depth * numberOfColors * 15);
 		if (sliders[(int)Levels.ScoreBar].value > .27f)
 		{
 			star1.enabled = true;
@@ -1370,15 +1370,15 @@ public class spawnBlocks : MonoBehaviour
 			}
 			// Joystick axes are rounded to one decimal place so that small drift near the centre
 			// does not move the camera.
-			if (Math.Round((double)leftJoystick.JoystickAxis.y, 1) != 0)
+			if (Math.Round(leftJoystick.JoystickAxis.y, 1) != 0)
 			{
 				UpdateHorizontal();
 			}
-			if (Math.Round((double)leftJoystick.JoystickAxis.x, 1) != 0)
+			if (Math.Round(leftJoystick.JoystickAxis.x, 1) != 0)
 			{
 				UpdateMovement();
 			}
-			if (Math.Round((double)rightJoystick.JoystickAxis.y, 1) != 0)//zoom
+			if (Math.Round(rightJoystick.JoystickAxis.y, 1) != 0)//zoom
 			{
 				UpdateFieldOfView();
 			}
@@ -1525,7 +1525,7 @@ public class spawnBlocks : MonoBehaviour
 	{
 		// The group size is squared, which rewards large groups. For example, in a 4x4x4 grid (64
 		// cells), 10 blocks give 100/100*64 = 64 points.
-		score += (Convert.ToInt32((Convert.ToSingle(neighbors.Count) * Convert.ToSingle(neighbors.Count)) / 100 * Convert.ToSingle((height * width * depth))));
+		score += Convert.ToInt32((float)neighbors.Count * neighbors.Count / 100 * (height * width * depth));
 		// gameWon is set by a win and cleared when a new game loads, so only the win gets the bonus.
 		if (gameWon)
 		{
@@ -2191,7 +2191,8 @@ public class spawnBlocks : MonoBehaviour
 	/// </summary>
 	private void loadBlocks(int depth, int height, int width)
 	{
-		float mx = 0, my = .15f, mz = 0, name = 0;
+		float mx = 0, my = .15f, mz = 0;
+		int name = 0;
 		for (int i = 0; i < depth; i++)
 		{
 			my = .15f;
@@ -2200,7 +2201,7 @@ public class spawnBlocks : MonoBehaviour
 				mx = 0;
 				for (int k = 0; k < width; k++)
 				{
-					blocks.Add(CreateBlock(mx, my, mz, (int)name));
+					blocks.Add(CreateBlock(mx, my, mz, name));
 					mx += size;
 					name++;
 				}
@@ -2219,7 +2220,7 @@ public class spawnBlocks : MonoBehaviour
 		GameObject cube;
 		cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
 		cube.tag = names[color];
-		(cube as GameObject).name = name.ToString();//unity can't find transform correctly so I will identify each block
+		cube.name = name.ToString();//unity can't find transform correctly so I will identify each block
 		cube.transform.position = new Vector3(pointx, pointy, pointz);
 		cube.transform.localScale = new Vector3(size, size, size);
 		cube.renderer.material = mats[color];
