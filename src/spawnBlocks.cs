@@ -492,8 +492,7 @@ public class spawnBlocks : MonoBehaviour
 
 	private void ResetCameraPosition(float x, float y, float z)
 	{
-		Vector3 point = new Vector3(x, y, z);
-		camera.transform.position = point;
+		camera.transform.position = new Vector3(x, y, z);
 	}
 
 	/// <summary>
@@ -639,15 +638,15 @@ public class spawnBlocks : MonoBehaviour
 
 	private void ShowAndHidePowerUps()
 	{
-		gameButtons[(int)GameButtonType.BlockBuster].gameObject.SetActive(currentLevel > 1 ? true : false);
-		gameButtons[(int)GameButtonType.ColumnBuster].gameObject.SetActive(currentLevel > 2 ? true : false);
-		gameButtons[(int)GameButtonType.RowBuster].gameObject.SetActive(currentLevel > 3 ? true : false);
-		gameButtons[(int)GameButtonType.GroupBuster].gameObject.SetActive(currentLevel > 4 ? true : false);
-		gameButtons[(int)GameButtonType.BigGBuster].gameObject.SetActive(currentLevel > 5 ? true : false);
-		gameButtons[(int)GameButtonType.LayerBuster].gameObject.SetActive(currentLevel > 6 ? true : false);
-		gameButtons[(int)GameButtonType.SliceBuster].gameObject.SetActive(currentLevel > 7 ? true : false);
-		gameButtons[(int)GameButtonType.ColorBuster].gameObject.SetActive(currentLevel > 8 ? true : false);
-		gameButtons[(int)GameButtonType.Shuffle].gameObject.SetActive(currentLevel > 9 ? true : false);
+		gameButtons[(int)GameButtonType.BlockBuster].gameObject.SetActive(currentLevel > 1);
+		gameButtons[(int)GameButtonType.ColumnBuster].gameObject.SetActive(currentLevel > 2);
+		gameButtons[(int)GameButtonType.RowBuster].gameObject.SetActive(currentLevel > 3);
+		gameButtons[(int)GameButtonType.GroupBuster].gameObject.SetActive(currentLevel > 4);
+		gameButtons[(int)GameButtonType.BigGBuster].gameObject.SetActive(currentLevel > 5);
+		gameButtons[(int)GameButtonType.LayerBuster].gameObject.SetActive(currentLevel > 6);
+		gameButtons[(int)GameButtonType.SliceBuster].gameObject.SetActive(currentLevel > 7);
+		gameButtons[(int)GameButtonType.ColorBuster].gameObject.SetActive(currentLevel > 8);
+		gameButtons[(int)GameButtonType.Shuffle].gameObject.SetActive(currentLevel > 9);
 	}
 
 	private void ResetPurchasePanel()
@@ -1402,8 +1401,7 @@ public class spawnBlocks : MonoBehaviour
 	{
 		int minutes = Convert.ToInt32(timeTillDone) / 60;
 		int seconds = Convert.ToInt32(timeTillDone) - (minutes * 60);
-		string display = string.Format("{0:0}:{1:00}", minutes, seconds);
-		timer.text = display;
+		timer.text = string.Format("{0:0}:{1:00}", minutes, seconds);
 	}
 
 	/// <summary>
@@ -1831,8 +1829,7 @@ public class spawnBlocks : MonoBehaviour
 			if (i == masterIndex)
 			{
 				Vector3 location = SetCorridinates(i, true);
-				GameObject explosions = colorFireWorks[indexColor];
-				Instantiate(explosions, location, Quaternion.identity);
+				Instantiate(colorFireWorks[indexColor], location, Quaternion.identity);
 			}
 			SetExplosions(false, i);
 		}
@@ -1846,8 +1843,7 @@ public class spawnBlocks : MonoBehaviour
 		for (int i = 0; i < fireWorksIndex.Length; i++)
 		{
 			Vector3 location = SetCorridinates(fireWorksIndex[i], true);
-			GameObject firework = fireWorks;
-			Instantiate(firework, location, Quaternion.identity);
+			Instantiate(fireWorks, location, Quaternion.identity);
 			SetExplosions(true, i);
 		}
 	}
@@ -2017,8 +2013,7 @@ public class spawnBlocks : MonoBehaviour
 	{
 		for (int i = 0; i < blocks.Count; i++)
 		{
-			string name = blocks[i].gameObject.name;
-			int index = Convert.ToInt32(name);
+			int index = Convert.ToInt32(blocks[i].gameObject.name);
 			Vector3 vector = SetCorridinates(index, false);
 			StartCoroutine(WaitToPositionBlocks(stopTime, blocks[i], vector));
 		}
@@ -2038,8 +2033,7 @@ public class spawnBlocks : MonoBehaviour
 		{
 			yvalue %= height;
 		}
-		Vector3 point = new Vector3((xvalue * size) + add, (yvalue * size) + .15f + add, (depthLevel * size) + add);
-		return point;
+		return new Vector3((xvalue * size) + add, (yvalue * size) + .15f + add, (depthLevel * size) + add);
 	}
 
 	IEnumerator WaitToPositionBlocks(float seconds, GameObject block, Vector3 vector)
@@ -2217,8 +2211,7 @@ public class spawnBlocks : MonoBehaviour
 		// colours is almost, but not exactly, even.
 		int value = UnityEngine.Random.Range(0, 1367);
 		int color = value % numberOfColors;
-		GameObject cube;
-		cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
+		GameObject cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
 		cube.tag = names[color];
 		cube.name = name.ToString();//unity can't find transform correctly so I will identify each block
 		cube.transform.position = new Vector3(pointx, pointy, pointz);
