@@ -210,7 +210,7 @@ public class spawnBlocks : MonoBehaviour
 		}
 		else
 		{
-			BGMusicButton.image.sprite = soundButtonSprites[1];//different off setting for background music. scale is larger
+			BGMusicButton.image.sprite = soundButtonSprites[(int)ClipPlayerType.BGOff];//different off setting for background music. scale is larger
 		}
 		if (clipPlayer.enabled)
 		{
@@ -219,7 +219,7 @@ public class spawnBlocks : MonoBehaviour
 		}
 		else
 		{
-			SoundButton.image.sprite = soundButtonSprites[3];//different off setting for Sound music. scale is smaller
+			SoundButton.image.sprite = soundButtonSprites[(int)ClipPlayerType.SoundOff];//different off setting for Sound music. scale is smaller
 		}
 		livesAvailable = player.LivesCount;
 		lastTime = player.LifeTimer;
@@ -794,9 +794,9 @@ public class spawnBlocks : MonoBehaviour
 
 	public void ClosePurchasePanel(bool fromButton)
 	{
-		// Index 10 is the lives panel. Closing it through its button returns to the menu, because
+		// Closing the lives panel through its button returns to the menu, because
 		// a game cannot start without lives.
-		if (purchaseIndex == 10)
+		if (purchaseIndex == (int)PurchasePanelType.AddLives)
 		{
 			if(fromButton)
 			{
@@ -902,7 +902,7 @@ public class spawnBlocks : MonoBehaviour
 				optionsText[(int)PurchaseOptions.Five].text = "shuffle x 15 = 75 coins";
 				doShuffle = true;
 				break;
-			case 10:
+			case (int)PurchasePanelType.AddLives:
 				optionsText[(int)PurchaseOptions.One].text = "a life x 1 = 2 coins";
 				optionsText[(int)PurchaseOptions.Two].text = "a life x 2 = 4 coins";
 				optionsText[(int)PurchaseOptions.Three].text = "a life x 3 = 6 coins";
@@ -1022,7 +1022,7 @@ public class spawnBlocks : MonoBehaviour
 						case 9:
 							player.PowerUp9 += (purchaseOptionIndex * 3);
 							break;
-						case 10:
+						case (int)PurchasePanelType.AddLives:
 							for (int i = 0; i < purchaseOptionIndex; i++)
 							{
 								// Adds one life per option picked, each capped at 5 inside
@@ -2400,29 +2400,29 @@ public class spawnBlocks : MonoBehaviour
 
 	/// <summary>
 	/// Credits coins both in the store inventory and in the saved count when a market purchase
-	/// finishes. The switch keys must match the coin-pack item ids.
+	/// finishes.
 	/// </summary>
 	public void onMarketPurchase(PurchasableVirtualItem pvi, string payload, Dictionary<string, string> extra)
 	{
 		switch (pvi.ItemId)
 		{
-			case "bb_coins_50_id":
+			case GameAssets.FIFTY_COIN_PACK_PRODUCT_ID:
 				StoreInventory.GiveItem(GameAssets.COIN_CURRENCY.ItemId, 50);
 				player.CoinCount += 50;
 				break;
-			case "bb_coins_100_id":
+			case GameAssets.HUND_COIN_PACK_PRODUCT_ID:
 				StoreInventory.GiveItem(GameAssets.COIN_CURRENCY.ItemId, 100);
 				player.CoinCount += 100;
 				break;
-			case "bb_coins_150_id":
+			case GameAssets.ONEFIFTY_COIN_PACK_PRODUCT_ID:
 				StoreInventory.GiveItem(GameAssets.COIN_CURRENCY.ItemId, 150);
 				player.CoinCount += 150;
 				break;
-			case "bb_coins_200_id":
+			case GameAssets.TWOHUND_COIN_PACK_PRODUCT_ID:
 				StoreInventory.GiveItem(GameAssets.COIN_CURRENCY.ItemId, 200);
 				player.CoinCount += 200;
 				break;
-			case "bb_coins_400_id":
+			case GameAssets.FOURHUND_COIN_PACK_PRODUCT_ID:
 				StoreInventory.GiveItem(GameAssets.COIN_CURRENCY.ItemId, 400);
 				player.CoinCount += 400;
 				break;
@@ -2436,23 +2436,23 @@ public class spawnBlocks : MonoBehaviour
 	{
 		switch (pvi.ItemId)
 		{
-			case "bb_coins_50_id":
+			case GameAssets.FIFTY_COIN_PACK_PRODUCT_ID:
 				StoreInventory.TakeItem(GameAssets.COIN_CURRENCY.ItemId, 50);
 				player.CoinCount -= 50;
 				break;
-			case "bb_coins_100_id":
+			case GameAssets.HUND_COIN_PACK_PRODUCT_ID:
 				StoreInventory.TakeItem(GameAssets.COIN_CURRENCY.ItemId, 100);
 				player.CoinCount -= 100;
 				break;
-			case "bb_coins_150_id":
+			case GameAssets.ONEFIFTY_COIN_PACK_PRODUCT_ID:
 				StoreInventory.TakeItem(GameAssets.COIN_CURRENCY.ItemId, 150);
 				player.CoinCount -= 150;
 				break;
-			case "bb_coins_200_id":
+			case GameAssets.TWOHUND_COIN_PACK_PRODUCT_ID:
 				StoreInventory.TakeItem(GameAssets.COIN_CURRENCY.ItemId, 200);
 				player.CoinCount -= 200;
 				break;
-			case "bb_coins_400_id":
+			case GameAssets.FOURHUND_COIN_PACK_PRODUCT_ID:
 				StoreInventory.TakeItem(GameAssets.COIN_CURRENCY.ItemId, 400);
 				player.CoinCount -= 400;
 				break;
